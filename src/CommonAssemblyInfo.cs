@@ -2,7 +2,6 @@ using System;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
-using Brimeto.Ssi.Plugin;
 
 [assembly: AssemblyTitle("Brimeto SP80 Proxy Driver")]
 [assembly: AssemblyDescription("Brimeto SP80 Proxy Driver")]

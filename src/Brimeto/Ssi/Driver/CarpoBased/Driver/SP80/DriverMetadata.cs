@@ -1,5 +1,4 @@
 using System;
-using Brimeto.Ssi.Plugin;
 
 namespace Brimeto.Ssi.Driver.CarpoBased.Driver.SP80
 {
