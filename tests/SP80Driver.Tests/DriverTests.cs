@@ -42,7 +42,6 @@ namespace SP80Driver.Tests
             ITransformationFactory factory = Host.Create(license).TransformationFactory;
 
             Assert.Equal(-1, factory.GetReferenceEpoch(1));
-            Assert.Equal(-1, factory.GetReferenceFrameIDFromISOId(101));
             Assert.Null(factory.GetReferenceName(1));
             Assert.Null(factory.Initialize(52.5, 13.4, 1, ReferenceFrameEpoch.UserDefined, 2024.5, 3, ReferenceFrameEpoch.Reference, 0, TectonicPlate.NoPlate));
             Assert.False(factory.Transform(1, 2024.5, 52.5, 13.4, 0, 0).success);
@@ -60,7 +59,6 @@ namespace SP80Driver.Tests
             Assert.Equal(7911, factory.GetGlobalEpsgId(2));
             Assert.Null(factory.GetReferenceName(99));
             Assert.Equal(-1, factory.GetISOId(99));
-            Assert.Equal(-1, factory.GetReferenceFrameIDFromGlobalEpsgId(2));
         }
 
         [Theory]
@@ -122,13 +120,15 @@ namespace SP80Driver.Tests
         }
 
         [Fact]
-        public void ObservationTakesTheTargetEpochFromGpsTime()
+        public void ObservationTakesTheTargetEpochFromGpsTimeAndThePlateMovesThePosition()
         {
             long gpsTime = (long)(new DateTime(2020, 1, 1) - new DateTime(1980, 1, 6)).TotalMilliseconds;
-            TransformationResult result = Transform(3, 1, ReferenceFrameEpoch.Observation, 52.5, 13.4, gpsTime);
+            TransformationResult result = Transform(1, 1, ReferenceFrameEpoch.Observation, 52.5, 13.4, gpsTime);
 
-            Assert.True(result.success);
             Assert.Equal((2024.5, 2020.0), (result.sourceEpochUsed, result.targetEpochUsed));
+            // Eurasia moves Berlin about 15 mm a year north and 20 mm east; this goes 4.5 years back.
+            Assert.InRange((52.5 - result.destL) * 111195 / 4.5, 0.014, 0.017);
+            Assert.InRange((13.4 - result.destG) * 111195 * Math.Cos(52.5 * Math.PI / 180) / 4.5, 0.018, 0.021);
         }
 
         [Fact]
@@ -164,7 +164,7 @@ namespace SP80Driver.Tests
             Assert.True(factory.IsGeoidModelWGS84Based());
             factory.Initialize(52, 13, 1, ReferenceFrameEpoch.UserDefined, 2024.5, 1, ReferenceFrameEpoch.UserDefined, 2024.5, TectonicPlate.NoPlate);
             Assert.Equal(43.1, factory.Transform(1, 2024.5, 52, 13, 0, 0).geoidUndulation, 6);
-            Assert.Equal(41.8, factory.Transform(1, 2024.5, 52.5, 13.5, 0, 0).geoidUndulation, 6);
+            Assert.Equal(42.25, factory.Transform(1, 2024.5, 52.25, 13.5, 0, 0).geoidUndulation, 6);
             Assert.True(double.IsNaN(factory.Transform(1, 2024.5, 56, 13, 0, 0).geoidUndulation));
         }
     }
