@@ -11,8 +11,7 @@ using System.Xml.Linq;
 namespace TDDTransformation
 {
     /// <summary>
-    /// Transforms positions between the frames of the geo data files. Every Helmert set goes from
-    /// the one global frame to another frame; plates rotate positions in the global frame.
+    /// Transforms positions between the frames of the geo data files, through the global frame.
     /// </summary>
     public class CoordinateTransformation
     {
