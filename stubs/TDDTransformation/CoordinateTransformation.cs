@@ -197,7 +197,8 @@ namespace TDDTransformation
             }
 
             double[] global = Helmert(ToGeocentric(position), source.SystemId, source.Epoch, -1);
-            Plate plate = plates.FirstOrDefault(p => p.Name == PlateUsed(position.Latitude, position.Longitude));
+            TectonicPlate used = PlateUsed(position.Latitude, position.Longitude);
+            Plate plate = plates.FirstOrDefault(p => p.Name == used);
             if (plate != null)
             {
                 double angle = MasToRadians * (result.Epoch - source.Epoch);
