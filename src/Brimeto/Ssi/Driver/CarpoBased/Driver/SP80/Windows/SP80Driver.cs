@@ -2,8 +2,6 @@ using System;
 using System.IO;
 using DriverMetadata;
 using Brimeto.Ssi;
-using Brimeto.Ssi.Driver.CarpoBased.Driver.SP80.Windows;
-using Brimeto.Ssi.DriverProxy.Gnss.Windows.Bridge;
 
 namespace Brimeto.Ssi.Driver.CarpoBased.Driver.SP80.Windows
 {
